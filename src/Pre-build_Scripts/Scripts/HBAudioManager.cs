@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class HBAudioManager : MonoBehaviour
+{
+    public AudioSource wrong;
+
+    public void PlaySound()
+    {
+        wrong.Play();
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class RFCAudioManager : MonoBehaviour
+{
+    public AudioSource wrong;
+
+    public void PlaySound()
+    {
+        wrong.Play();
+    }
+}

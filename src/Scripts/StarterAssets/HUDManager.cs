@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI; 
+
+public class HUDManager : MonoBehaviour
+{
+
+    public Text currentPosnText;
+    public Text currentGPSText;
+    public Text endPosnText;
+    public Text endLabelText;
+}

@@ -12,6 +12,8 @@ public static class Scenes
     public static void Register()
     {
         Engine.RegisterScene(0, Puzzle);
+        Engine.RegisterScene(1, Tour<RFCBoardManager, RFCDieManager, RFCHUDManager, RFCPuzzleManager, RFCSettingsManager, RFCAudioManager, RFCSceneLoading>);
+        Engine.RegisterScene(2, Tour<HBBoardManager, HBDieManager, HBHUDManager, HBPuzzleManager, HBSettingsManager, HBAudioManager, HBSceneLoading>);
     }
 
     private static void Puzzle()
@@ -27,6 +29,29 @@ public static class Scenes
         List<Material> skies = Enumerable.Range(0, 4).Select(i => new Material { name = $"Sky {i}" }).ToList();
         Fill(Add<SkyboxChanger>("SkyboxChanger", null), ("skies", skies), ("dropdown", Add<Dropdown>("dropdown", menu)));
         Add<SceneLoading>("SceneLoading", null);
+    }
+
+    // The RFC and HB tours: the same scene with each one's classes.
+    private static void Tour<TBoard, TDie, THUD, TPuzzle, TSettings, TAudio, TLoading>()
+        where TBoard : Component, new()
+        where TDie : Component, new()
+        where THUD : Component, new()
+        where TPuzzle : Component, new()
+        where TSettings : Component, new()
+        where TAudio : Component, new()
+        where TLoading : Component, new()
+    {
+        (TBoard board, TDie die, THUD hudManager, GameObject hud) = Common<TBoard, TDie, THUD>();
+        GameObject ui = Make("UI", null, true);
+        GameObject animateGPS = Make("AnimateGPS", ui, true);
+        Make("ResetGame", ui, true);
+        GameObject endScreen = Make("EndScreen", null, false);
+        TPuzzle puzzleManager = Add<TPuzzle>(typeof(TPuzzle).Name, null);
+        Fill(puzzleManager, ("dieManager", die), ("boardManager", board), ("endScreen", endScreen), ("UI", ui));
+        Fill(puzzleManager, UI<Text>(endScreen, "solnText"));
+        Settings<TSettings>(hud, 8, 8, 1, 8, new[] { animateGPS });
+        Fill(Add<TAudio>(typeof(TAudio).Name, null), ("wrong", Add<AudioSource>("wrong", null)));
+        Add<TLoading>(typeof(TLoading).Name, null);
     }
 
     // Cameras, prefabs, board, die and HUD, as every scene has them.

@@ -106,8 +106,8 @@ public class RFCPuzzleManager : MonoBehaviour
 
     public void ColorPath()
     {
-        int currentX = 1;
-        int currentY = 8;
+        int currentX = boardManager.startPosn.x;
+        int currentY = boardManager.startPosn.y;
 
         int correctLabel = RFCDieManager.GetCorrespondingLabel(
             dieManager.topLabel, 

@@ -69,7 +69,7 @@ public class RFCPlayerController : MonoBehaviour
         if ((puzzleManager.coloredSpaces.Count != 2 && puzzleManager.coloredSpaces.Contains(dieManager.currentPosn) && puzzleManager.coloredSpaces.FindIndex(inps => inps == dieManager.currentPosn) != puzzleManager.coloredSpaces.Count - 1) // Backtracking or intersecting path
         || ((dieManager.currentPosn == boardManager.endPosn && dieManager.topLabel != boardManager.endLabel)
         || (dieManager.topLabel == boardManager.endLabel && dieManager.currentPosn != boardManager.startPosn && dieManager.currentPosn != boardManager.endPosn)
-        || (dieManager.topLabel == boardManager.endLabel && dieManager.currentPosn == boardManager.endPosn && puzzleManager.coloredSpaces.Count != Math.Pow(boardManager.boardHeight, 2)))) // Ending on space but not goal OR Start on goal but not move OR landed on correct end space not all colored
+        || (dieManager.topLabel == boardManager.endLabel && dieManager.currentPosn == boardManager.endPosn && puzzleManager.coloredSpaces.Count != boardManager.boardWidth * boardManager.boardHeight))) // Ending on space but not goal OR Start on goal but not move OR landed on correct end space not all colored
             {
                 moveBack = true;
                 dieManager.UpdateDie(backDir);

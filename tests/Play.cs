@@ -28,6 +28,12 @@ public static class Play
         return Object.FindObjectOfType<T>();
     }
 
+    // The scene's component of the script class of that name, as the tours' RFC and HB classes differ only in name.
+    public static dynamic Find(string className)
+    {
+        return Object.FindObjectOfType(typeof(PuzzleManager).Assembly.GetType(className));
+    }
+
     public static Color Tile(int x, int y)
     {
         return GameObject.Find($"{x},{y}").GetComponent<Renderer>().material.color;

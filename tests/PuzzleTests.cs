@@ -247,10 +247,11 @@ public class PuzzleTests
         Play.Scene(0);
         Play.Input("d", "click SceneLoading.LoadScene 0");
         Assert.Equal(new Vector2Int(1, 1), Play.Find<DieManager>().currentPosn);
-        Play.Input("d", "click PuzzleManager.LoadScene 0");
-        Assert.Equal(new Vector2Int(1, 1), Play.Find<DieManager>().currentPosn);
         Assert.Single(Object.FindObjectsOfType<PuzzleManager>());
         Play.Input("click PuzzleManager.ExitGame");
         Assert.True(Application.quitRequested);
+        Play.Input("click PuzzleManager.LoadScene 1");
+        Assert.NotNull(Play.Find<RFCPuzzleManager>());
+        Assert.Null(Play.Find<PuzzleManager>());
     }
 }

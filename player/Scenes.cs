@@ -41,7 +41,7 @@ public static class Scenes
         where TAudio : Component, new()
         where TLoading : Component, new()
     {
-        (TBoard board, TDie die, THUD hudManager, GameObject hud) = Common<TBoard, TDie, THUD>();
+        (TBoard board, TDie die, _, GameObject hud) = Common<TBoard, TDie, THUD>();
         GameObject ui = Make("UI", null, true);
         GameObject animateGPS = Make("AnimateGPS", ui, true);
         Make("ResetGame", ui, true);

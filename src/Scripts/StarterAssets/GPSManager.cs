@@ -445,7 +445,7 @@ public class GPSManager : MonoBehaviour
             }
 
             // Case 4
-            deltax = -Mathf.Abs(Mathf.Abs(xf - xi) - Mathf.Abs(xf - (xi + l)));
+            deltax = -Mathf.Abs(Mathf.Abs(xf - xi) - Mathf.Abs(xf - (xi - l)));
             dir = -1;
             subGPS = SRCReduction(m, n, xi - l, yi - 1, xf, yf, 6, deltax, dir);
 
@@ -684,7 +684,7 @@ public class GPSManager : MonoBehaviour
 
             if (yr > 1)
             {
-                char opx = OpString(deltax, 1);
+                char opx = OpString(deltax, 2);
                 return "ESEN(E){X" + opx + Mathf.Abs(deltax + 2) + "}N";
             }
 

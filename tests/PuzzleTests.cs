@@ -82,6 +82,11 @@ public class PuzzleTests
         Play.Find<BoardManager>().blockedSpaces.Add(new Vector2Int(9, 9));
         Play.Input("d", "click PuzzleManager.AnimateGPS");
         Assert.Equal(new Vector2Int(2, 1), die.currentPosn);
+
+        Play.Find<BoardManager>().blockedSpaces.Clear();
+        Assert.True(Program.Run("click PuzzleManager.AnimateGPS"));
+        Play.Input("click PuzzleManager.AnimateGPS"); // refused while the first plays
+        Assert.Equal((new Vector2Int(5, 5), "NEENNENE"), (die.currentPosn, die.userGPS));
     }
 
     [Fact]

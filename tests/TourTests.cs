@@ -40,6 +40,8 @@ public class TourTests
     {
         Play.Scene(scene);
         dynamic die = Play.Find(Prefix(scene) + "DieManager");
+        Play.Input("d", "a");
+        Assert.Equal(0, WhiteTiles()); // back on the start no path is left
         Play.Input("d", "s", "d", "w", "d", "d", "d", "d", "d");
         Assert.Equal("ESENEEEE", (string)die.userGPS); // the last, onto the end with another label, rolled back
         Play.Input("a", "s", "d", "d", "w", "d");
@@ -75,11 +77,20 @@ public class TourTests
     public void AnimateGpsPlaysTheTourToAWinUnlessSpacesAreBlocked(int scene)
     {
         Play.Scene(scene);
-        Play.Input($"click {Prefix(scene)}PuzzleManager.AnimateGPS");
+        string animate = $"click {Prefix(scene)}PuzzleManager.AnimateGPS";
+        Assert.True(Program.Run(animate));
+        Play.Input(animate); // refused while the first plays
         dynamic die = Play.Find(Prefix(scene) + "DieManager");
-        Assert.Equal((new Vector2Int(8, 8), 1), ((Vector2Int)die.currentPosn, (int)die.topLabel));
-        Assert.NotNull(GameObject.Find("EndScreen"));
+        string tour = "EEESWSWNWSSSSSSENESENNWWNNESENNESSENESSWWSSENESENNNNNNWSWNWNEEE";
+        Assert.Equal((new Vector2Int(8, 8), 1, tour), ((Vector2Int)die.currentPosn, (int)die.topLabel, (string)die.userGPS));
+        Assert.Contains($"solnText: {GPSManager.FormatGPS(tour)}\n", Program.Screen());
         Assert.Equal(63, WhiteTiles());
+
+        // With the end on (4,8) the tour meets it with another label on top: the die rolls back there too.
+        Play.Input($"click {Prefix(scene)}SettingsManager.ToggleSettingsMenu true", "type startYInput 8", "type endXInput 4", "type endYInput 8",
+            "type labelSlider 4", $"click {Prefix(scene)}SettingsManager.OnSubmitButton", animate);
+        Vector3 at = Play.Find<CameraController>().dieObject.transform.position;
+        Assert.Equal((Vector2Int)die.currentPosn, new Vector2Int((int)MathF.Round(at.x), (int)MathF.Round(at.z)));
 
         Play.Input($"click {Prefix(scene)}PuzzleManager.ResetGame", "d");
         Play.Find(Prefix(scene) + "BoardManager").blockedSpaces.Add(new Vector2Int(5, 5));

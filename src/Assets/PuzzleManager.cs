@@ -98,9 +98,6 @@ public class PuzzleManager : MonoBehaviour
             return;
         }
         
-        // Reset Die.
-        dieManager.SpawnDie(boardManager.startPosn);
-
         int i = 0;
         
         PlayerController pc = FindObjectOfType<PlayerController>();
@@ -108,6 +105,10 @@ public class PuzzleManager : MonoBehaviour
         {
             return;
         }
+
+        // Reset Die.
+        dieManager.SpawnDie(boardManager.startPosn);
+        pc = FindObjectOfType<CameraController>().dieObject.GetComponent<PlayerController>();
 
         int endLabel = DieManager.GetCorrespondingLabel(dieManager.topLabel, dieManager.eastLabel, dieManager.southLabel, boardManager.endLabel);
         Debug.Log(endLabel);

@@ -70,14 +70,15 @@ public class RFCPuzzleManager : MonoBehaviour
         if (boardManager.blockedSpaces.Count > 0)
             return;
 
-        dieManager.SpawnDie(boardManager.startPosn);
-
         int index = 0;
 
         RFCPlayerController pc = FindObjectOfType<RFCPlayerController>();
 
         if (pc.isMoving)
             return;
+
+        dieManager.SpawnDie(boardManager.startPosn);
+        pc = FindObjectOfType<CameraController>().dieObject.GetComponent<RFCPlayerController>();
 
         Debug.Log(RFCDieManager.GetCorrespondingLabel(
                 dieManager.topLabel,
@@ -95,6 +96,7 @@ public class RFCPuzzleManager : MonoBehaviour
         {
             dieManager.userGPS = convertedGPS.Substring(0, index + 1);
             ColorPath();
+            dieManager.userGPS = convertedGPS.Substring(0, index);
             await pc.HandleKeyASYNC(convertedGPS[index]);
 
             index++;
@@ -117,9 +119,6 @@ public class RFCPuzzleManager : MonoBehaviour
 
         string gps = dieManager.userGPS;
 
-        if (gps == "")
-            return;
-
         foreach (Vector2Int coloredSpace in coloredSpaces)
         {
             if (coloredSpace == boardManager.endPosn)
@@ -129,6 +128,9 @@ public class RFCPuzzleManager : MonoBehaviour
         }
 
         coloredSpaces = new List<Vector2Int>();
+
+        if (gps == "")
+            return;
 
         GameObject temp = GameObject.Find($"{currentX},{currentY}");
 

@@ -72,13 +72,14 @@ public class HBPuzzleManager : MonoBehaviour
         if (boardManager.blockedSpaces.Count > 0) {
             return;
         }
-        dieManager.SpawnDie(boardManager.startPosn);
         int index = 0;
         HBPlayerController pc = FindObjectOfType<HBPlayerController>();
         // If busy, then don't allow any movement
         if (pc.isMoving) {
             return;
         }
+        dieManager.SpawnDie(boardManager.startPosn);
+        pc = FindObjectOfType<CameraController>().dieObject.GetComponent<HBPlayerController>();
         
         Debug.Log(HBDieManager.GetCorrespondingLabel(dieManager.topLabel, dieManager.eastLabel, dieManager.southLabel, boardManager.endLabel));
         string convertedGPS = "EEESWSWNWSSSSSSENESENNWWNNESENNESSENESSWWSSENESENNNNNNWSWNWNEEE";
@@ -87,6 +88,7 @@ public class HBPuzzleManager : MonoBehaviour
         while (index < convertedGPS.Length) {
             dieManager.userGPS = convertedGPS.Substring(0, index+1);
             ColorPath();
+            dieManager.userGPS = convertedGPS.Substring(0, index);
             await pc.HandleKeyASYNC(convertedGPS[index]);
             index += 1;
         }
@@ -101,11 +103,6 @@ public class HBPuzzleManager : MonoBehaviour
 
         int dieTopLabel = HBDieManager.GetCorrespondingLabel(dieManager.topLabel, dieManager.eastLabel, dieManager.southLabel, boardManager.endLabel);
         string gps = dieManager.userGPS;
-        
-        if (gps == "") 
-        {
-            return;
-        }
 
         GameObject tile;
 
@@ -118,6 +115,11 @@ public class HBPuzzleManager : MonoBehaviour
             }
         }
         coloredSpaces = new List<Vector2Int>();
+        
+        if (gps == "") 
+        {
+            return;
+        }
 
         // Set Colored Spaces to Start Pos
         tile = GameObject.Find($"{posnX},{posnY}");

@@ -106,28 +106,29 @@ public class RFCPlayerController : MonoBehaviour
         RFCPuzzleManager puzzleManager = FindObjectOfType<RFCPuzzleManager>();
 
         string backDir = "";
+        Task roll = Task.CompletedTask;
         if (key == 'W' && dieManager.currentPosn.x > 1)
         {
             dieManager.UpdateDie("W");
-            await AssembleASYNC(Vector3.left);
+            roll = AssembleASYNC(Vector3.left);
             backDir = "E";
         }
         else if (key=='E' && dieManager.currentPosn.x < boardManager.boardWidth)
         {
             dieManager.UpdateDie("E");
-            await AssembleASYNC(Vector3.right);
+            roll = AssembleASYNC(Vector3.right);
             backDir = "W";
         }
         else if (key=='N' && dieManager.currentPosn.y < boardManager.boardHeight)
         {
             dieManager.UpdateDie("N");
-            await AssembleASYNC(Vector3.forward);
+            roll = AssembleASYNC(Vector3.forward);
             backDir = "S";
         }
         else if (key=='S' && dieManager.currentPosn.y > 1)
         {
             dieManager.UpdateDie("S");
-            await AssembleASYNC(Vector3.back);
+            roll = AssembleASYNC(Vector3.back);
             backDir = "N";
         }
 
@@ -139,6 +140,7 @@ public class RFCPlayerController : MonoBehaviour
                 dieManager.UpdateDie(backDir);
             }
         }
+        await roll;
     }
 
     private async Task AssembleASYNC(Vector3 dir)
@@ -159,7 +161,7 @@ public class RFCPlayerController : MonoBehaviour
         }
         if (moveBack) {
             moveBack = false;
-            Assemble(dir * -1);
+            await AssembleASYNC(dir * -1);
         }
     }
 }

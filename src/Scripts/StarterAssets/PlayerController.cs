@@ -112,28 +112,29 @@ public class PlayerController : MonoBehaviour
         BoardManager board = FindObjectOfType<BoardManager>();
         
         string oppDir = "";
+        Task roll = Task.CompletedTask;
         if (key == 'W' && die.currentPosn.x > 1) 
         {
             die.UpdateDie("W");
-            await AssembleASYNC(Vector3.left);
+            roll = AssembleASYNC(Vector3.left);
             oppDir = "E";
         }
         else if (key == 'E' && die.currentPosn.x < board.boardWidth)
         {
             die.UpdateDie("E");
-            await AssembleASYNC(Vector3.right);
+            roll = AssembleASYNC(Vector3.right);
             oppDir = "W";
         }
         else if (key == 'N' && die.currentPosn.y < board.boardHeight) 
         {
             die.UpdateDie("N");
-            await AssembleASYNC(Vector3.forward);
+            roll = AssembleASYNC(Vector3.forward);
             oppDir = "S";
         }
         else if (key == 'S' && die.currentPosn.y > 1)
         {
             die.UpdateDie("S");
-            await AssembleASYNC(Vector3.back);
+            roll = AssembleASYNC(Vector3.back);
             oppDir = "N";
         }
 
@@ -151,6 +152,7 @@ public class PlayerController : MonoBehaviour
                 die.UpdateDie(oppDir); // If you go back where you were only the block if shows up
             }
         }
+        await roll;
     }
 
     async Task AssembleASYNC(Vector3 dir) 
@@ -174,7 +176,7 @@ public class PlayerController : MonoBehaviour
         if (moveBack) 
         {
             moveBack = false;
-            Assemble(dir * -1);
+            await AssembleASYNC(dir * -1);
         }
     }
 }

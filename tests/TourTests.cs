@@ -89,8 +89,8 @@ public class TourTests
         // With the end on (4,8) the tour meets it with another label on top: the die rolls back there too.
         Play.Input($"click {Prefix(scene)}SettingsManager.ToggleSettingsMenu true", "type startYInput 8", "type endXInput 4", "type endYInput 8",
             "type labelSlider 4", $"click {Prefix(scene)}SettingsManager.OnSubmitButton", animate);
-        Vector3 at = Play.Find<CameraController>().dieObject.transform.position;
-        Assert.Equal((Vector2Int)die.currentPosn, new Vector2Int((int)MathF.Round(at.x), (int)MathF.Round(at.z)));
+        Vector2Int posn = die.currentPosn;
+        Assert.Equal(new Vector3(posn.x, 0.5f, posn.y), Round(Play.Find<CameraController>().dieObject.transform.position));
 
         Play.Input($"click {Prefix(scene)}PuzzleManager.ResetGame", "d");
         Play.Find(Prefix(scene) + "BoardManager").blockedSpaces.Add(new Vector2Int(5, 5));

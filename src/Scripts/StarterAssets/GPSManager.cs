@@ -196,8 +196,7 @@ public class GPSManager : MonoBehaviour
 
     static public int NumOfMoves(string gps, int deltaX, int deltaY) 
     {
-        string gpsMoves = InterpretGPS(gps, deltaX, deltaY);
-        return gpsMoves.Length;
+        return InterpretGPS(gps, deltaX, deltaY).Length;
     }
 
     static public string SRC(int m, int n, int xi, int yi, int xf, int yf, int l) 
@@ -295,8 +294,6 @@ public class GPSManager : MonoBehaviour
     static private string SwapChars(string str, char c1, char c2) 
     {
         string newStr = "";
-
-        string strCopy = str;
 
         foreach (char s in str) 
         {
@@ -485,7 +482,7 @@ public class GPSManager : MonoBehaviour
                     minMove = currMove;
                 }
 
-                UnityEngine.Debug.Log("(E){" + l.ToString() + "}N" + subGPS);
+                Debug.Log("(E){" + l.ToString() + "}N" + subGPS);
             }
 
             // case 2
@@ -502,7 +499,7 @@ public class GPSManager : MonoBehaviour
                     minMove = currMove;
                 }
 
-                UnityEngine.Debug.Log("(E){" + l.ToString() + "}S" + subGPS);
+                Debug.Log("(E){" + l.ToString() + "}S" + subGPS);
             }
 
             // Case 3
@@ -520,7 +517,7 @@ public class GPSManager : MonoBehaviour
 
                 }
 
-                UnityEngine.Debug.Log("(W){" + l.ToString() + "}N" + subGPS);
+                Debug.Log("(W){" + l.ToString() + "}N" + subGPS);
             }
 
             // Case 4
@@ -537,7 +534,7 @@ public class GPSManager : MonoBehaviour
                     minMove = currMove;
 
                 }
-                UnityEngine.Debug.Log("(W){" + l.ToString() + "}S" + subGPS);
+                Debug.Log("(W){" + l.ToString() + "}S" + subGPS);
             }
         }
 
@@ -852,6 +849,6 @@ public class GPSManager : MonoBehaviour
             return "F";
         }
 
-        throw new Exception("Small1Case5 error");
+        throw new Exception("Small6Case5 error");
     }
 }

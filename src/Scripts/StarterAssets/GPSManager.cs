@@ -201,14 +201,14 @@ public class GPSManager : MonoBehaviour
 
     static public string SRC(int m, int n, int xi, int yi, int xf, int yf, int l) 
     {
-        int[] qua = MapToQuad1(m, n, xi, yi, xf, yf, l);
+        int[] mapped = MapToQuad1(m, n, xi, yi, xf, yf, l);
 
-        xi = qua[0];
-        yi = qua[1];
-        xf = qua[2];
-        yf = qua[3];
-        l = qua[4];
-        int[] q = {qua[5], qua[6]};
+        xi = mapped[0];
+        yi = mapped[1];
+        xf = mapped[2];
+        yf = mapped[3];
+        l = mapped[4];
+        int[] q = {mapped[5], mapped[6]};
 
         string GPS = "";
 
@@ -331,14 +331,14 @@ public class GPSManager : MonoBehaviour
 
     static private string SRCReduction(int m, int n, int xr, int yr, int xf, int yf, int l, int deltax, int deltay) 
     {
-        int[] qua = MapToQuad1(m, n, xr, yr, xf, yf, l);
+        int[] mapped = MapToQuad1(m, n, xr, yr, xf, yf, l);
 
-        xr = qua[0];
-        yr = qua[1];
-        xf = qua[2];
-        yf = qua[3];
-        l = qua[4];
-        int[] q = {qua[5], qua[6]};
+        xr = mapped[0];
+        yr = mapped[1];
+        xf = mapped[2];
+        yf = mapped[3];
+        l = mapped[4];
+        int[] q = {mapped[5], mapped[6]};
 
         if (q[0] == 1) 
         {
@@ -375,7 +375,7 @@ public class GPSManager : MonoBehaviour
         // x - l, y + 1
         // x - l, y - 1
 
-        string spgps = "";
+        string shortestGPS = "";
         
         int minMove = int.MaxValue;
         for (int l = 0; l < 4; l++) 
@@ -392,12 +392,12 @@ public class GPSManager : MonoBehaviour
                 {
                     if (subGPS == "") 
                     {
-                        spgps = "(E){" + l.ToString() + "}N";
+                        shortestGPS = "(E){" + l.ToString() + "}N";
                         minMove = l + 1;
                     }
                     else 
                     {
-                        spgps = "(E){" + l.ToString() + "}N" + subGPS;
+                        shortestGPS = "(E){" + l.ToString() + "}N" + subGPS;
                         minMove = currMove;
                     }
                 }
@@ -413,7 +413,7 @@ public class GPSManager : MonoBehaviour
                 int currMove = NumOfMoves(subGPS, Mathf.Abs(xf - xi), Mathf.Abs(yf - yi)) + l + 1;
                 if (currMove < minMove)
                 {
-                    spgps = "(E){" + l.ToString() + "}S" + subGPS;
+                    shortestGPS = "(E){" + l.ToString() + "}S" + subGPS;
                     minMove = currMove;
                 }
             }
@@ -430,11 +430,11 @@ public class GPSManager : MonoBehaviour
                 {
                     if (subGPS == "") 
                     {
-                        spgps = "(W){" + l.ToString() + "}N";
+                        shortestGPS = "(W){" + l.ToString() + "}N";
                         minMove = l + 1;
                     }
                     else {
-                        spgps = "(W){" + l.ToString() + "}N" + subGPS;
+                        shortestGPS = "(W){" + l.ToString() + "}N" + subGPS;
                         minMove = currMove;
 
                     }
@@ -451,19 +451,19 @@ public class GPSManager : MonoBehaviour
                 int currMove = NumOfMoves(subGPS, Mathf.Abs(xf - xi), Mathf.Abs(yf - yi)) + l + 1;
                 if (currMove < minMove)
                 {
-                    spgps = "(W){" + l.ToString() + "}S" + subGPS;
+                    shortestGPS = "(W){" + l.ToString() + "}S" + subGPS;
                     minMove = currMove;
 
                 }
             }
         }
 
-        return spgps;
+        return shortestGPS;
     }
 
     static private string Handle4(int m, int n, int xi, int yi, int xf, int yf) 
     {
-        string spgps = "";
+        string shortestGPS = "";
         
         int minMove = int.MaxValue;
         for (int l = 0; l < 4; l++) 
@@ -478,7 +478,7 @@ public class GPSManager : MonoBehaviour
                 int currMove = NumOfMoves(subGPS, Mathf.Abs(xf - xi), Mathf.Abs(yf - yi)) + l + 1;
                 if (currMove < minMove)
                 {
-                    spgps = "(E){" + l.ToString() + "}N" + subGPS;
+                    shortestGPS = "(E){" + l.ToString() + "}N" + subGPS;
                     minMove = currMove;
                 }
 
@@ -495,7 +495,7 @@ public class GPSManager : MonoBehaviour
                 int currMove = NumOfMoves(subGPS, Mathf.Abs(xf - xi), Mathf.Abs(yf - yi)) + l + 1;
                 if (currMove < minMove)
                 {
-                    spgps = "(E){" + l.ToString() + "}S" + subGPS;
+                    shortestGPS = "(E){" + l.ToString() + "}S" + subGPS;
                     minMove = currMove;
                 }
 
@@ -512,7 +512,7 @@ public class GPSManager : MonoBehaviour
                 int currMove = NumOfMoves(subGPS, Mathf.Abs(xf - xi), Mathf.Abs(yf - yi)) + l + 1;
                 if (currMove < minMove)
                 {
-                    spgps = "(W){" + l.ToString() + "}N" + subGPS;
+                    shortestGPS = "(W){" + l.ToString() + "}N" + subGPS;
                     minMove = currMove;
 
                 }
@@ -530,7 +530,7 @@ public class GPSManager : MonoBehaviour
                 int currMove = NumOfMoves(subGPS, Mathf.Abs(xf - xi), Mathf.Abs(yf - yi)) + l + 1;
                 if (currMove < minMove)
                 {
-                    spgps = "(W){" + l.ToString() + "}S" + subGPS;
+                    shortestGPS = "(W){" + l.ToString() + "}S" + subGPS;
                     minMove = currMove;
 
                 }
@@ -538,7 +538,7 @@ public class GPSManager : MonoBehaviour
             }
         }
 
-        return spgps;
+        return shortestGPS;
     }
 
     static private bool ValidPrefix(int m, int n, int xi, int yi, int xr, int yr, int xf, int yf, int l)

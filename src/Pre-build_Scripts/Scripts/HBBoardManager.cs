@@ -45,36 +45,36 @@ public class HBBoardManager : MonoBehaviour
         {
             for (int j = 0; j <= n+1; j++)
             {
-                GameObject temp;
+                GameObject space;
                 // Create border
                 if (i == 0 || i == m + 1 || j == 0 || j == n + 1)
                 {
-                    temp = Instantiate(borderPrefab);
-                    temp.GetComponent<Renderer>().material.SetColor("_Color", new Color(0.2f, 0.1f, 0.05f));
+                    space = Instantiate(borderPrefab);
+                    space.GetComponent<Renderer>().material.SetColor("_Color", new Color(0.2f, 0.1f, 0.05f));
                 }
                 // Create black space if blocked
                 else if (blockedSpaces.Contains(new Vector2Int(j, i)))
                 {
-                    temp = Instantiate(borderPrefab);
-                    temp.GetComponent<Renderer>().material.SetColor("_Color", Color.black);
+                    space = Instantiate(borderPrefab);
+                    space.GetComponent<Renderer>().material.SetColor("_Color", Color.black);
                 }
                 // Create space
                 else
                 {
-                    temp = Instantiate(spacePrefab);
+                    space = Instantiate(spacePrefab);
                     if ((j+i) % 2 == 0) {
-                        temp.GetComponent<Renderer>().material.SetColor("_Color", darkSpaces);
+                        space.GetComponent<Renderer>().material.SetColor("_Color", darkSpaces);
                     } else {
-                        temp.GetComponent<Renderer>().material.SetColor("_Color", lightSpaces);
+                        space.GetComponent<Renderer>().material.SetColor("_Color", lightSpaces);
                     }
                     
                     if (j == endPosn.x && i == endPosn.y) {
-                        temp.GetComponent<Renderer>().material.SetColor("_Color", endSpace);
+                        space.GetComponent<Renderer>().material.SetColor("_Color", endSpace);
                     }
                 }
-                temp.transform.position = new Vector3(j, 0f, i);
-                temp.transform.parent = boardObject.transform;
-                temp.name = $"{j},{i}";
+                space.transform.position = new Vector3(j, 0f, i);
+                space.transform.parent = boardObject.transform;
+                space.name = $"{j},{i}";
             }
         }
 

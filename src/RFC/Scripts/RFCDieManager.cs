@@ -30,12 +30,12 @@ public class RFCDieManager : MonoBehaviour
         moveCount = 0;
 
         dieObject = new GameObject("Die");
-        GameObject temp = Instantiate(diePrefab);
-        temp.transform.position = new Vector3(startPosn.x, 0.5f, startPosn.y);
-        temp.transform.parent = dieObject.transform;
-        temp.AddComponent<RFCPlayerController>();
+        GameObject die = Instantiate(diePrefab);
+        die.transform.position = new Vector3(startPosn.x, 0.5f, startPosn.y);
+        die.transform.parent = dieObject.transform;
+        die.AddComponent<RFCPlayerController>();
 
-        FindObjectOfType<CameraController>().dieObject = temp;
+        FindObjectOfType<CameraController>().dieObject = die;
     }
 
     public void SpawnDie(Vector2Int startPosn, int topLabel, int southLabel, int eastLabel)
@@ -50,12 +50,12 @@ public class RFCDieManager : MonoBehaviour
         moveCount = 0;
 
         dieObject = new GameObject("Die");
-        GameObject temp = Instantiate(diePrefab);
-        temp.transform.position = new Vector3(startPosn.x, 0.5f, startPosn.y);
-        temp.transform.parent = dieObject.transform;
-        temp.AddComponent<RFCPlayerController>();
+        GameObject die = Instantiate(diePrefab);
+        die.transform.position = new Vector3(startPosn.x, 0.5f, startPosn.y);
+        die.transform.parent = dieObject.transform;
+        die.AddComponent<RFCPlayerController>();
 
-        FindObjectOfType<CameraController>().dieObject = temp;
+        FindObjectOfType<CameraController>().dieObject = die;
     }
 
     public void ClearDie()

@@ -111,12 +111,6 @@ public class RFCPuzzleManager : MonoBehaviour
         int currentX = boardManager.startPosn.x;
         int currentY = boardManager.startPosn.y;
 
-        int correctLabel = RFCDieManager.GetCorrespondingLabel(
-            dieManager.topLabel, 
-            dieManager.eastLabel, 
-            dieManager.southLabel, 
-            boardManager.endLabel);
-
         string gps = dieManager.userGPS;
 
         foreach (Vector2Int coloredSpace in coloredSpaces)
@@ -132,12 +126,12 @@ public class RFCPuzzleManager : MonoBehaviour
         if (gps == "")
             return;
 
-        GameObject temp = GameObject.Find($"{currentX},{currentY}");
+        GameObject tile = GameObject.Find($"{currentX},{currentY}");
 
         foreach (char c in gps)
         {
-            temp = GameObject.Find($"{currentX},{currentY}");
-            temp.GetComponent<Renderer>().material.color = pathColorRFC;
+            tile = GameObject.Find($"{currentX},{currentY}");
+            tile.GetComponent<Renderer>().material.color = pathColorRFC;
             coloredSpaces.Add(new Vector2Int(currentX, currentY));
 
             if (c == 'N')
@@ -159,7 +153,7 @@ public class RFCPuzzleManager : MonoBehaviour
 
         }
 
-        temp.GetComponent<Renderer>().material.color = pathColorRFC;
+        tile.GetComponent<Renderer>().material.color = pathColorRFC;
         coloredSpaces.Add(new Vector2Int(currentX, currentY));
 
         pathHighlighted = true;

@@ -101,17 +101,16 @@ public class HBPuzzleManager : MonoBehaviour
         int posnX = boardManager.startPosn.x;
         int posnY = boardManager.startPosn.y;
 
-        int dieTopLabel = HBDieManager.GetCorrespondingLabel(dieManager.topLabel, dieManager.eastLabel, dieManager.southLabel, boardManager.endLabel);
         string gps = dieManager.userGPS;
 
         GameObject tile;
 
         // Reset Last Path
-        foreach (Vector2Int val in coloredSpaces)
+        foreach (Vector2Int coloredSpace in coloredSpaces)
         {
-            if (val != boardManager.endPosn) 
+            if (coloredSpace != boardManager.endPosn) 
             {
-                GameObject.Find($"{val[0]},{val[1]}").GetComponent<Renderer>().material.color = (val[0] + val[1]) % 2 == 0 ? boardManager.darkSpaces : boardManager.lightSpaces;
+                GameObject.Find($"{coloredSpace[0]},{coloredSpace[1]}").GetComponent<Renderer>().material.color = (coloredSpace[0] + coloredSpace[1]) % 2 == 0 ? boardManager.darkSpaces : boardManager.lightSpaces;
             }
         }
         coloredSpaces = new List<Vector2Int>();
@@ -125,12 +124,12 @@ public class HBPuzzleManager : MonoBehaviour
         tile = GameObject.Find($"{posnX},{posnY}");
 
         // Color Path
-        foreach (char i in gps)
+        foreach (char move in gps)
         {
             tile = GameObject.Find($"{posnX},{posnY}");
             tile.GetComponent<Renderer>().material.color = pathColorRFC;
             coloredSpaces.Add(new Vector2Int(posnX, posnY));
-            switch (i)
+            switch (move)
             {
                 case 'N':
                     posnY += 1;

@@ -23,7 +23,7 @@ public class RFCPlayerController : MonoBehaviour
 
         // Code below handles movement
 
-        if (isMoving | gameOver) return;
+        if (isMoving || gameOver) return;
 
         HandleKey();
     }
@@ -61,12 +61,12 @@ public class RFCPlayerController : MonoBehaviour
             backDir = "N";
         }
 
-        // Highlight Path from 
-        FindObjectOfType<RFCPuzzleManager>().ColorPath();
+        // Highlight Path from the start
+        puzzleManager.ColorPath();
 
         // ILLEGAL STATE
         // Logic for puzzles with normal start and ending conditions
-        if ((puzzleManager.coloredSpaces.Count != 2 && puzzleManager.coloredSpaces.Contains(dieManager.currentPosn) && puzzleManager.coloredSpaces.FindIndex(inps => inps == dieManager.currentPosn) != puzzleManager.coloredSpaces.Count - 1) // Backtracking or intersecting path
+        if ((puzzleManager.coloredSpaces.Count != 2 && puzzleManager.coloredSpaces.Contains(dieManager.currentPosn) && puzzleManager.coloredSpaces.FindIndex(space => space == dieManager.currentPosn) != puzzleManager.coloredSpaces.Count - 1) // Backtracking or intersecting path
         || ((dieManager.currentPosn == boardManager.endPosn && dieManager.topLabel != boardManager.endLabel)
         || (dieManager.topLabel == boardManager.endLabel && dieManager.currentPosn != boardManager.startPosn && dieManager.currentPosn != boardManager.endPosn)
         || (dieManager.topLabel == boardManager.endLabel && dieManager.currentPosn == boardManager.endPosn && puzzleManager.coloredSpaces.Count != boardManager.boardWidth * boardManager.boardHeight))) // Ending on space but not goal OR Start on goal but not move OR landed on correct end space not all colored

@@ -216,9 +216,9 @@ public class SettingsManager : MonoBehaviour
     public void RandomizeCSV()
     {
         int count = int.Parse(blockedSpacesCount.text);
-        int it = 1000;
+        int tries = 1000;
         blockedSpacesText.text = "";
-        while (count > 0 && it > 0)
+        while (count > 0 && tries > 0)
         {
             string newSpace = $"({Random.Range(1, (int)colsSlider.value + 1)},{Random.Range(1, (int)rowsSlider.value + 1)}),";
             if (!blockedSpacesText.text.Contains(newSpace) && newSpace != $"({endXInput.text},{endYInput.text})," && newSpace != $"({startXInput.text},{startYInput.text}),")
@@ -226,7 +226,7 @@ public class SettingsManager : MonoBehaviour
                 blockedSpacesText.text += newSpace;
                 count--;
             }
-            it--;
+            tries--;
         }
         if (blockedSpacesText.text.Length > 0)
         {

@@ -159,10 +159,8 @@ public class PlayerController : MonoBehaviour
     {
         Vector3 anchor = transform.position + (Vector3.down + dir) * 0.5f;
         Vector3 axis = Vector3.Cross(Vector3.up, dir);
-        
-        var rollTask = RollASYNC(anchor, axis, dir);
-            
-        await rollTask;
+
+        await RollASYNC(anchor, axis, dir);
     }
 
     async Task RollASYNC(Vector3 anchor, Vector3 axis, Vector3 dir) 

@@ -36,6 +36,6 @@ public class SkyboxChanger : MonoBehaviour
         {
             c.clearFlags = CameraClearFlags.Skybox;
         }
-        RenderSettings.skybox = skies[PlayerPrefs.GetInt("sky", 0)];
+        RenderSettings.skybox = skies[i];
     }
 }

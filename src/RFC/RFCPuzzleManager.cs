@@ -111,6 +111,12 @@ public class RFCPuzzleManager : MonoBehaviour
         int currentX = boardManager.startPosn.x;
         int currentY = boardManager.startPosn.y;
 
+        int correctLabel = RFCDieManager.GetCorrespondingLabel(
+            dieManager.topLabel, 
+            dieManager.eastLabel, 
+            dieManager.southLabel, 
+            boardManager.endLabel);
+
         string gps = dieManager.userGPS;
 
         foreach (Vector2Int coloredSpace in coloredSpaces)

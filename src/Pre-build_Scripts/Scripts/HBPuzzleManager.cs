@@ -101,6 +101,7 @@ public class HBPuzzleManager : MonoBehaviour
         int posnX = boardManager.startPosn.x;
         int posnY = boardManager.startPosn.y;
 
+        int dieTopLabel = HBDieManager.GetCorrespondingLabel(dieManager.topLabel, dieManager.eastLabel, dieManager.southLabel, boardManager.endLabel);
         string gps = dieManager.userGPS;
 
         GameObject tile;

@@ -75,7 +75,7 @@ public class RFCPlayerController : MonoBehaviour
             (dieManager.currentPosn == boardManager.endPosn && dieManager.topLabel != boardManager.endLabel || 
             dieManager.topLabel == boardManager.endLabel &&
             dieManager.currentPosn != boardManager.startPosn && dieManager.currentPosn != boardManager.endPosn ||
-            dieManager.topLabel == boardManager.endLabel && dieManager.currentPosn == boardManager.endPosn && puzzleManager.coloredSpaces.Count != 64))
+            dieManager.topLabel == boardManager.endLabel && dieManager.currentPosn == boardManager.endPosn && puzzleManager.coloredSpaces.Count != boardManager.boardWidth * boardManager.boardHeight))
         {
             moveBack = true;
             dieManager.UpdateDie(key);
@@ -116,29 +116,30 @@ public class RFCPlayerController : MonoBehaviour
         RFCPuzzleManager puzzleManager = FindObjectOfType<RFCPuzzleManager>();
 
         string dirKey = "";
+        Task roll = Task.CompletedTask;
 
         if (key == 'W' && dieManager.currentPosn.x > 1)
         {
             dieManager.UpdateDie("W");
-            await AssembleASYNC(Vector3.left);
+            roll = AssembleASYNC(Vector3.left);
             dirKey = "E";
         }
         else if (key == 'E' && dieManager.currentPosn.x < boardManager.boardWidth)
         {
             dieManager.UpdateDie("E");
-            await AssembleASYNC(Vector3.right);
+            roll = AssembleASYNC(Vector3.right);
             dirKey = "W";
         }
         else if (key == 'N' && dieManager.currentPosn.y < boardManager.boardHeight)
         {
             dieManager.UpdateDie("N");
-            await AssembleASYNC(Vector3.forward);
+            roll = AssembleASYNC(Vector3.forward);
             dirKey = "S";
         }
         else if (key == 'S' && dieManager.currentPosn.y > 1)
         {
             dieManager.UpdateDie("S");
-            await AssembleASYNC(Vector3.back);
+            roll = AssembleASYNC(Vector3.back);
             dirKey = "N";
         }
 
@@ -153,6 +154,7 @@ public class RFCPlayerController : MonoBehaviour
             }
 
         }
+        await roll;
     }
 
 
@@ -175,7 +177,7 @@ public class RFCPlayerController : MonoBehaviour
         if (moveBack)
         {
             moveBack = false;
-            Assemble(dir * -1);
+            await AssembleASYNC(dir * -1);
         }
     }
 }

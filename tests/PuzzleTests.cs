@@ -232,6 +232,8 @@ public class PuzzleTests
         Assert.Equal(7, spaces.Distinct().Count());
         Assert.DoesNotContain("(1,1)", spaces);
         Assert.DoesNotContain("(3,3)", spaces);
+        Play.Input("type blockedSpacesCount", "click SettingsManager.RandomizeCSV");
+        Assert.Equal("", GameObject.Find("blockedSpacesText").GetComponent<InputField>().text); // an empty count, which UpdateUI leaves, is none
     }
 
     [Fact]

@@ -215,7 +215,7 @@ public class SettingsManager : MonoBehaviour
 
     public void RandomizeCSV()
     {
-        int count = int.Parse(blockedSpacesCount.text);
+        int count = (blockedSpacesCount.text != "") ? int.Parse(blockedSpacesCount.text) : 0;
         int tries = 1000;
         blockedSpacesText.text = "";
         while (count > 0 && tries > 0)

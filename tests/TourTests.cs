@@ -123,7 +123,7 @@ public class TourTests
         Play.Input($"click {settings}.ToggleSettingsMenu true", "type labelSlider 2", "type endXInput 1", "type endYInput 1", $"click {settings}.OnSubmitButton");
         Assert.Null(GameObject.Find("HUD"));
         Assert.Contains("errorText: Invalid Start and End.\n", Program.Screen());
-        Play.Input("type rowsSlider 2", "type colsSlider 3", "type endXInput 3", "type endYInput 2", $"click {settings}.OnSubmitButton");
+        Play.Input("type rowsSlider 2", "type colsSlider 3", "type startXInput -", "type endXInput 3", "type endYInput 2", $"click {settings}.OnSubmitButton");
         dynamic board = Play.Find(Prefix(scene) + "BoardManager");
         Assert.Equal((2, 3, new Vector2Int(1, 1), new Vector2Int(3, 2), 2), ((int)board.boardHeight, (int)board.boardWidth, (Vector2Int)board.startPosn, (Vector2Int)board.endPosn, (int)board.endLabel));
         Assert.Null(GameObject.Find("SettingsMenu"));

@@ -77,19 +77,19 @@ public class SettingsManager : MonoBehaviour
     {
         PuzzleManager puzzleManager = FindObjectOfType<PuzzleManager>();
         BoardManager boardManager = FindObjectOfType<BoardManager>();
-        if (startXInput.text == "")
+        if (!int.TryParse(startXInput.text, out _))
         {
             startXInput.text = "1";
         }
-        if (startYInput.text == "")
+        if (!int.TryParse(startYInput.text, out _))
         {
             startYInput.text = "1";
         }
-        if (endXInput.text == "")
+        if (!int.TryParse(endXInput.text, out _))
         {
             endXInput.text = "1";
         }
-        if (endYInput.text == "")
+        if (!int.TryParse(endYInput.text, out _))
         {
             endYInput.text = "1";
         }

@@ -55,16 +55,16 @@ public class RFCSettingsManager : MonoBehaviour
         RFCPuzzleManager pm = FindObjectOfType<RFCPuzzleManager>();
         RFCBoardManager bm = FindObjectOfType<RFCBoardManager>();
 
-        if (startXInput.text == "")
+        if (!int.TryParse(startXInput.text, out _))
             startXInput.text = "1";
 
-        if (startYInput.text == "")
+        if (!int.TryParse(startYInput.text, out _))
             startYInput.text = "1";
 
-        if (endXInput.text == "")
+        if (!int.TryParse(endXInput.text, out _))
             endXInput.text = "1";
 
-        if (endYInput.text == "")
+        if (!int.TryParse(endYInput.text, out _))
             endYInput.text = "1";
 
         if(int.Parse(startXInput.text) == int.Parse(endXInput.text)

@@ -89,10 +89,10 @@ public class HBSettingsManager : MonoBehaviour
     {
         HBPuzzleManager puzzleManager = FindObjectOfType<HBPuzzleManager>();
         HBBoardManager boardManager = FindObjectOfType<HBBoardManager>();
-        if (startXInput.text == "") startXInput.text = "1";
-        if (startYInput.text == "") startYInput.text = "1";
-        if (endXInput.text == "") endXInput.text = "1";
-        if (endYInput.text == "") endYInput.text = "1";
+        if (!int.TryParse(startXInput.text, out _)) startXInput.text = "1";
+        if (!int.TryParse(startYInput.text, out _)) startYInput.text = "1";
+        if (!int.TryParse(endXInput.text, out _)) endXInput.text = "1";
+        if (!int.TryParse(endYInput.text, out _)) endYInput.text = "1";
 
         // Check Invalid Start Ending Input
         if (int.Parse(startXInput.text) == int.Parse(endXInput.text) && int.Parse(startYInput.text) == int.Parse(endYInput.text) && labelSlider.value != 1)

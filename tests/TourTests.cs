@@ -44,13 +44,14 @@ public class TourTests
         Assert.Equal(0, WhiteTiles()); // back on the start no path is left
         Play.Input("d", "s", "d", "w", "d", "d", "d", "d", "d");
         Assert.Equal("ESENEEEE", (string)die.userGPS); // the last, onto the end with another label, rolled back
+        Assert.Equal(new Color(1, 0, 0), Play.Tile(8, 8));
         Play.Input("a", "s", "d", "d", "w", "d");
         Assert.Equal("ESENEEESEN", (string)die.userGPS); // 1 on top off the start and end, then the end before all is covered
         Play.Input("a");
         Assert.Equal("ESENEEESEN", (string)die.userGPS); // crossing the path
         Assert.Equal(new Vector3(7, 0.5f, 8), Round(Play.Find<CameraController>().dieObject.transform.position));
         Engine.RunFrame(); // the next frame colours the path again without the move rolled back
-        Assert.Equal(10, WhiteTiles());
+        Assert.Equal(11, WhiteTiles()); // the die's own square too
     }
 
     private static Vector3 Round(Vector3 v)
@@ -66,7 +67,7 @@ public class TourTests
         Play.Scene(scene);
         Play.Input($"click {Prefix(scene)}SettingsManager.ToggleSettingsMenu true", "type rowsSlider 2", "type colsSlider 3", "type labelSlider 4",
             "type endYInput 2", $"click {Prefix(scene)}SettingsManager.OnSubmitButton", "d", "d", "w", "a");
-        Assert.Equal(4, WhiteTiles());
+        Assert.Equal(5, WhiteTiles());
         Play.Input("a");
         Assert.Contains("solnText: EENWW\n", Program.Screen());
     }

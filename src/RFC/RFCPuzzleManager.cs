@@ -159,7 +159,8 @@ public class RFCPuzzleManager : MonoBehaviour
 
         }
 
-        tile.GetComponent<Renderer>().material.color = pathColorRFC;
+        if (new Vector2Int(currentX, currentY) != boardManager.endPosn)
+            GameObject.Find($"{currentX},{currentY}").GetComponent<Renderer>().material.color = pathColorRFC;
         coloredSpaces.Add(new Vector2Int(currentX, currentY));
 
         pathHighlighted = true;

@@ -146,7 +146,10 @@ public class HBPuzzleManager : MonoBehaviour
                     break;
             }
         }
-        tile.GetComponent<Renderer>().material.color = pathColorRFC;
+        if (new Vector2Int(posnX, posnY) != boardManager.endPosn)
+        {
+            GameObject.Find($"{posnX},{posnY}").GetComponent<Renderer>().material.color = pathColorRFC;
+        }
         coloredSpaces.Add(new Vector2Int(posnX, posnY));
 
         pathHighlighted = true;

@@ -180,10 +180,11 @@ public class PuzzleTests
     public void OnSubmitButtonMakesACustomGame()
     {
         Play.Scene(0);
-        Play.Input("click SettingsManager.ToggleSettingsMenu true", "type rowsSlider 4", "type colsSlider 6", "type labelSlider 2",
+        Play.Input("click SettingsManager.ToggleSettingsMenu true", "type rowsSlider 5", "type colsSlider 6", "type labelSlider 2",
             "type startXInput 2", "type startYInput -", "type endXInput 5", "type endYInput 3", "click SettingsManager.OnSubmitButton");
         BoardManager board = Play.Find<BoardManager>();
-        Assert.Equal((4, 6, new Vector2Int(2, 1), new Vector2Int(5, 3), 2), (board.boardHeight, board.boardWidth, board.startPosn, board.endPosn, board.endLabel));
+        Assert.Equal((5, 6, new Vector2Int(2, 1), new Vector2Int(5, 3), 2), (board.boardHeight, board.boardWidth, board.startPosn, board.endPosn, board.endLabel));
+        Assert.Equal(new Vector3(3.5f, 6, 3), Play.Find<CameraController>().secondary.transform.position); // over the board's centre
         Assert.Contains("currentPosnText: Current Posn: (2,1)\ncurrentGPSText: \nendPosnText: End Posn: (5,3)\nendLabelText: End Label: 2\n", Program.Screen());
         Assert.Null(GameObject.Find("SettingsMenu"));
         Assert.Equal(board.borderColor, Play.Tile(7, 5));

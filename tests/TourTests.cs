@@ -127,6 +127,7 @@ public class TourTests
         Play.Input("type rowsSlider 2", "type colsSlider 3", "type startXInput -", "type endXInput 3", "type endYInput 2", $"click {settings}.OnSubmitButton");
         dynamic board = Play.Find(Prefix(scene) + "BoardManager");
         Assert.Equal((2, 3, new Vector2Int(1, 1), new Vector2Int(3, 2), 2), ((int)board.boardHeight, (int)board.boardWidth, (Vector2Int)board.startPosn, (Vector2Int)board.endPosn, (int)board.endLabel));
+        Assert.Equal(new Vector3(2, 3, 1.5f), Play.Find<CameraController>().secondary.transform.position); // over the board's centre
         Assert.Null(GameObject.Find("SettingsMenu"));
         Assert.NotNull(GameObject.Find("HUD"));
     }

@@ -89,7 +89,7 @@ public class BoardManager : MonoBehaviour
 
         StaticBatchingUtility.Combine(boardObject);
         FindObjectOfType<CameraController>().secondary.gameObject.transform.position = 
-            new Vector3(n / 2 + 0.5f, m == Math.Max(m, n) ? m + 1 : n, m / 2 + 0.5f);
+            new Vector3(n / 2f + 0.5f, m == Math.Max(m, n) ? m + 1 : n, m / 2f + 0.5f);
     }
 
     public void ClearBoard()

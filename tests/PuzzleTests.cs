@@ -174,6 +174,8 @@ public class PuzzleTests
         {
             Assert.Contains(line + "\n", screen);
         }
+        Play.Input("type blockedSpacesCount -", "type startXInput 9", "click SettingsManager.UpdateUI");
+        Assert.Contains("startXInput: 7\n", Program.Screen()); // a lone minus sign, which the count keeps, stops no clamp
     }
 
     [Fact]

@@ -66,11 +66,11 @@ public class SettingsManager : MonoBehaviour
         colsText.text = colsSlider.value + "";
         labelText.text = labelSlider.value + "";
 
-        blockedSpacesCount.text = (blockedSpacesCount.text != "") ? Mathf.Clamp(int.Parse(blockedSpacesCount.text), 1, 1000) + "" : "";
-        startXInput.text = (startXInput.text != "") ? Mathf.Clamp(int.Parse(startXInput.text), 1, (int)colsSlider.value) + "" : "";
-        startYInput.text = (startYInput.text != "") ? Mathf.Clamp(int.Parse(startYInput.text), 1, (int)rowsSlider.value) + "" : "";
-        endXInput.text = (endXInput.text != "") ? Mathf.Clamp(int.Parse(endXInput.text), 1, (int)colsSlider.value) + "" : "";
-        endYInput.text = (endYInput.text != "") ? Mathf.Clamp(int.Parse(endYInput.text), 1, (int)rowsSlider.value) + "" : "";
+        blockedSpacesCount.text = int.TryParse(blockedSpacesCount.text, out int count) ? Mathf.Clamp(count, 1, 1000) + "" : blockedSpacesCount.text;
+        startXInput.text = int.TryParse(startXInput.text, out int startX) ? Mathf.Clamp(startX, 1, (int)colsSlider.value) + "" : startXInput.text;
+        startYInput.text = int.TryParse(startYInput.text, out int startY) ? Mathf.Clamp(startY, 1, (int)rowsSlider.value) + "" : startYInput.text;
+        endXInput.text = int.TryParse(endXInput.text, out int endX) ? Mathf.Clamp(endX, 1, (int)colsSlider.value) + "" : endXInput.text;
+        endYInput.text = int.TryParse(endYInput.text, out int endY) ? Mathf.Clamp(endY, 1, (int)rowsSlider.value) + "" : endYInput.text;
     }
 
     public void OnSubmitButton()
@@ -215,7 +215,7 @@ public class SettingsManager : MonoBehaviour
 
     public void RandomizeCSV()
     {
-        int count = (blockedSpacesCount.text != "") ? int.Parse(blockedSpacesCount.text) : 0;
+        int count = int.TryParse(blockedSpacesCount.text, out int number) ? number : 0;
         int tries = 1000;
         blockedSpacesText.text = "";
         while (count > 0 && tries > 0)
